@@ -1,0 +1,70 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace WorkingDead.Tests
+{
+    public class SimulationTests
+    {
+        static string[][] readCsv(string path)
+        {
+            return File.ReadLines(path).Select(l => l.Split(',')).ToArray();
+        }
+
+        [Fact]
+        public void FullRunWritesRouteLightingAndRates()
+        {
+            var dir = Directory.CreateTempSubdirectory().FullName;
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "map.csv"), Path.Combine(dir, "map.csv"));
+            File.WriteAllText(Path.Combine(dir, "lightingRate_Sum.txt"), "0.5" + Environment.NewLine);
+
+            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = dir, RedirectStandardOutput = true };
+            start.ArgumentList.Add(typeof(AStarMap).Assembly.Location);
+            foreach (var arg in new[] { "0.3", "2", "1", "4", "0.9" })
+                start.ArgumentList.Add(arg);
+            using (var p = Process.Start(start))
+            {
+                var output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                Assert.Equal(0, p.ExitCode);
+                Assert.Contains("Thread 9: ", output);
+            }
+
+            // 600 minutes in steps of 0.4 s, after one header row.
+            var route = readCsv(Path.Combine(dir, "route.csv"));
+            Assert.Equal(90001, route.Length);
+            Assert.All(route, r => Assert.Equal(route[0].Length, r.Length));
+            Assert.Equal(90001, File.ReadLines(Path.Combine(dir, "lighting.csv")).Count());
+
+            var map = readCsv(Path.Combine(dir, "map.csv"));
+            var occupied = readCsv(Path.Combine(dir, "occupiedRate.csv"));
+            Assert.Equal(37, occupied.Length);
+            var floorSum = 0.0;
+            for (int y = 1; y <= 36; y++)
+            {
+                Assert.Equal(106, occupied[y].Length);
+                for (int x = 1; x <= 105; x++)
+                {
+                    var rate = double.Parse(occupied[y][x], CultureInfo.CurrentCulture);
+                    if (map[y][x] == "0")
+                        Assert.Equal(0, rate);
+                    else
+                        floorSum += rate;
+                }
+            }
+            Assert.True(floorSum > 0);
+
+            var lighting = readCsv(Path.Combine(dir, "lightingRate.csv"));
+            Assert.Equal(2, lighting.Length);
+            Assert.All(lighting.SelectMany(r => r).Select(v => double.Parse(v, CultureInfo.CurrentCulture)),
+                v => Assert.InRange(v, 0.3, 1.0));
+            Assert.Equal(5, lighting[0].Length);
+
+            Assert.Equal(2, File.ReadAllLines(Path.Combine(dir, "lightingRate_Sum.txt")).Length);
+            Directory.Delete(dir, true);
+        }
+    }
+}
