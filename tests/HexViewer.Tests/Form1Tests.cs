@@ -42,8 +42,7 @@ namespace HexViewer.Tests
         {
             using (var v = new Viewer())
             {
-                Bitmap coded;
-                var centres = Tiles.Centres(v.Drawer, out coded);
+                var centres = Tiles.Centres(v.Drawer);
                 var file = Path.Combine(v.Dir, "backGroundWithHex.png");
                 v.Get<Button>("btnDrawMap").PerformClick();
 
@@ -55,7 +54,7 @@ namespace HexViewer.Tests
                 Assert.Equal(Color.FromArgb(50, 0, 0, 0), pixel(file, centres[7, 3]));
                 Assert.True(hatched(file, centres[3, 0]));
                 Assert.False(hatched(file, centres[2, 3]));
-                Assert.Same(v.Get<PictureBox>("pictureBox1").Image.GetType(), typeof(Bitmap));
+                Assert.Equal(v.Drawer.Width, v.Get<PictureBox>("pictureBox1").Image.Width);
 
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "backGround.gif"), Path.Combine(v.Dir, "backGround.gif"));
                 v.Get<CheckBox>("cbxBackGround").Checked = true;
@@ -70,8 +69,7 @@ namespace HexViewer.Tests
         {
             using (var v = new Viewer())
             {
-                Bitmap coded;
-                var centres = Tiles.Centres(v.Drawer, out coded);
+                var centres = Tiles.Centres(v.Drawer);
                 v.Get<Button>("btnDrawMap").PerformClick();
                 var gif = Path.Combine(v.Dir, "test.gif");
 
@@ -112,8 +110,7 @@ namespace HexViewer.Tests
         {
             using (var v = new Viewer())
             {
-                Bitmap coded;
-                var centres = Tiles.Centres(v.Drawer, out coded);
+                var centres = Tiles.Centres(v.Drawer);
                 var rates = new double[Viewer.XTiles, Viewer.YTiles];
                 rates[2, 2] = 0.0001;
                 rates[3, 2] = 0.001;
@@ -145,8 +142,7 @@ namespace HexViewer.Tests
         {
             using (var v = new Viewer())
             {
-                Bitmap coded;
-                var centres = Tiles.Centres(v.Drawer, out coded);
+                var centres = Tiles.Centres(v.Drawer);
                 var box = v.Get<PictureBox>("pictureBox1");
                 var onMouseClick = typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
                 Func<Point, string> click = p => v.MessageAfter(

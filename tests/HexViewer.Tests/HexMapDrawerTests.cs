@@ -11,8 +11,7 @@ namespace HexViewer.Tests
         public void GetHexPositionFindsEveryTileFromItsCentreAndNothingOffTheMap()
         {
             var drawer = new HexMapDrawer(6, 5, 15);
-            Bitmap coded;
-            var centres = Tiles.Centres(drawer, out coded);
+            var centres = Tiles.Centres(drawer);
             for (int x = 0; x < 6; x++)
             {
                 for (int y = 0; y < 5; y++)
@@ -36,8 +35,8 @@ namespace HexViewer.Tests
         {
             var drawer = new HexMapDrawer(6, 5, 15);
             var map = new AStarMap(6, 5);
-            Bitmap coded;
-            var centres = Tiles.Centres(drawer, out coded);
+            var centres = Tiles.Centres(drawer);
+            var coded = Tiles.Coded(drawer);
             double s = 15 * Math.Sqrt(3) / 2;
             var steps = new[] {
                 Tuple.Create(AStarMap.Direction.Up, 0.0, -15.0), Tuple.Create(AStarMap.Direction.RightUp, s, -7.5),

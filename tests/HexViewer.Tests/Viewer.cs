@@ -109,29 +109,39 @@ namespace HexViewer.Tests
     static class Tiles
     {
         /// <summary>
-        /// The centre of every tile, found from a drawing of the map with a colour of its own
-        /// for each tile: the mean of the pixels of that colour.
+        /// The map drawn with a colour of its own for each tile, which Decode reads back.
         /// </summary>
-        public static PointF[,] Centres(HexMapDrawer drawer, out Bitmap coded)
+        public static Bitmap Coded(HexMapDrawer drawer)
         {
-            coded = new Bitmap(drawer.Width, drawer.Height);
+            var coded = new Bitmap(drawer.Width, drawer.Height);
             for (int x = 0; x < drawer.XNumber; x++)
                 for (int y = 0; y < drawer.YNumber; y++)
                     drawer.SetBrush(x, y, new SolidBrush(Color.FromArgb(255, 20 + 2 * x, 20 + 2 * y, 200)));
             drawer.PathPen = Pens.White;
             using (var g = Graphics.FromImage(coded))
                 drawer.DrawMap(g);
+            return coded;
+        }
+
+        /// <summary>
+        /// The centre of every tile: the mean of the pixels of its colour in the coded drawing.
+        /// </summary>
+        public static PointF[,] Centres(HexMapDrawer drawer)
+        {
             var sum = new PointF[drawer.XNumber, drawer.YNumber];
             var count = new int[drawer.XNumber, drawer.YNumber];
-            for (int px = 0; px < coded.Width; px++)
+            using (var coded = Coded(drawer))
             {
-                for (int py = 0; py < coded.Height; py++)
+                for (int px = 0; px < coded.Width; px++)
                 {
-                    int x, y;
-                    if (Decode(coded.GetPixel(px, py), out x, out y))
+                    for (int py = 0; py < coded.Height; py++)
                     {
-                        sum[x, y] = new PointF(sum[x, y].X + px, sum[x, y].Y + py);
-                        count[x, y]++;
+                        int x, y;
+                        if (Decode(coded.GetPixel(px, py), out x, out y))
+                        {
+                            sum[x, y] = new PointF(sum[x, y].X + px, sum[x, y].Y + py);
+                            count[x, y]++;
+                        }
                     }
                 }
             }

@@ -34,9 +34,10 @@ namespace WorkingDead.Tests
             }
 
             // 600 minutes in steps of 0.4 s, after one header row.
-            var route = readCsv(Path.Combine(dir, "route.csv"));
-            Assert.Equal(90001, route.Length);
-            Assert.All(route, r => Assert.Equal(route[0].Length, r.Length));
+            // 100 occupants are left at an occupancy rate of 0.9, three columns each.
+            var routeWidths = File.ReadLines(Path.Combine(dir, "route.csv")).Select(l => l.Split(',').Length).ToList();
+            Assert.Equal(90001, routeWidths.Count);
+            Assert.All(routeWidths, w => Assert.Equal(301, w));
             Assert.Equal(90001, File.ReadLines(Path.Combine(dir, "lighting.csv")).Count());
 
             var map = readCsv(Path.Combine(dir, "map.csv"));
