@@ -115,17 +115,7 @@ namespace HexViewer.Tests
                 rates[2, 2] = 0.0001;
                 rates[3, 2] = 0.001;
                 rates[4, 2] = 0.01;
-                using (var sw = new StreamWriter(Path.Combine(v.Dir, "occupiedRate.csv")))
-                {
-                    for (int x = 0; x < Viewer.XTiles; x++) sw.Write("," + (x + 1));
-                    sw.WriteLine();
-                    for (int y = 0; y < Viewer.YTiles; y++)
-                    {
-                        sw.Write(y + 1);
-                        for (int x = 0; x < Viewer.XTiles; x++) sw.Write("," + rates[x, y]);
-                        sw.WriteLine();
-                    }
-                }
+                v.WriteGrid("occupiedRate.csv", (x, y) => rates[x, y]);
                 v.Get<Button>("btnOccupied").PerformClick();
 
                 var file = Path.Combine(v.Dir, "occupantRate.png");

@@ -39,20 +39,29 @@ namespace HexViewer.Tests
         public Viewer()
         {
             Directory.CreateDirectory(Dir);
-            using (var sw = new StreamWriter(Path.Combine(Dir, "map.csv")))
+            WriteGrid("map.csv", (x, y) => Map[x, y]);
+            Environment.CurrentDirectory = Dir;
+            Form = new Form1();
+            Form.Show();
+        }
+
+        /// <summary>
+        /// Writes a file of the map's size in the working folder as the programs read it: a
+        /// header row, then per row y a label and the value of each column x.
+        /// </summary>
+        public void WriteGrid(string file, Func<int, int, object> cell)
+        {
+            using (var sw = new StreamWriter(Path.Combine(Dir, file)))
             {
                 for (int x = 0; x < XTiles; x++) sw.Write("," + (x + 1));
                 sw.WriteLine();
                 for (int y = 0; y < YTiles; y++)
                 {
                     sw.Write(y + 1);
-                    for (int x = 0; x < XTiles; x++) sw.Write("," + Map[x, y]);
+                    for (int x = 0; x < XTiles; x++) sw.Write("," + cell(x, y));
                     sw.WriteLine();
                 }
             }
-            Environment.CurrentDirectory = Dir;
-            Form = new Form1();
-            Form.Show();
         }
 
         public T Get<T>(string field)
