@@ -54,8 +54,8 @@ namespace HexViewer
             Graphics g = Graphics.FromImage(drawTo);
             g.SmoothingMode = SmoothingMode.AntiAlias;
             if (cbxBackGround.Checked) {
-                var bg = Image.FromFile("backGround.gif");
-                g.DrawImage(bg, 0, 0, hxDrawer.Width, hxDrawer.Height);
+                using (var bg = Image.FromFile("backGround.gif"))
+                    g.DrawImage(bg, 0, 0, hxDrawer.Width, hxDrawer.Height);
             }
 
             hxDrawer.PathPen = Pens.Gray;
@@ -154,7 +154,9 @@ namespace HexViewer
                         imageCollection.Add(frame);
 
                         pictureBox1.Invoke((MethodInvoker)(() => {
+                            var shown = pictureBox1.Image;
                             pictureBox1.Image = canvas;
+                            if (shown != null) shown.Dispose();
                         }));
                         // This only paces the on-screen preview; it does not change the saved GIF
                         // timing.
@@ -165,6 +167,7 @@ namespace HexViewer
                     imageCollection.Write("test.gif");
                 }
             }
+            hexcode.Dispose();
             // Shown even when route.csv is absent and no GIF was written.
             MessageBox.Show("End Animation");
         }
@@ -175,8 +178,8 @@ namespace HexViewer
             Graphics g = Graphics.FromImage(drawTo);
             g.SmoothingMode = SmoothingMode.AntiAlias;
             if (cbxBackGround.Checked) {
-                var bg = Image.FromFile("backGround.gif");
-                g.DrawImage(bg, 0, 0, hxDrawer.Width, hxDrawer.Height);
+                using (var bg = Image.FromFile("backGround.gif"))
+                    g.DrawImage(bg, 0, 0, hxDrawer.Width, hxDrawer.Height);
             }
             bool[,] HaveData = new bool[hxDrawer.XNumber, hxDrawer.YNumber];
             double[,] OccupyRates = new double[hxDrawer.XNumber, hxDrawer.YNumber];
@@ -203,7 +206,9 @@ namespace HexViewer
 
 
             // Maps the log range onto 0..255 alpha: logs of 0 and 2 give magRate 127.5, so the
-            // largest rate becomes fully opaque.
+            // largest rate becomes fully opaque. When every rate is the same, the range is taken
+            // as 1 below it, so those tiles are drawn as the largest.
+            if (Maxrate == Minrate) Minrate = Maxrate - 1;
             double magRate = 255 / (Maxrate - Minrate);
             // No-data cells are rescaled too, but their values are never used.
             for (int i = 0; i < OccupyRates.GetLength(0); i ++) {

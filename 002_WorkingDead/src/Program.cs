@@ -172,9 +172,9 @@ namespace WorkingDead
                 occupants[i].SetPosition(occupants[i].SeatTile.X, occupants[i].SeatTile.Y);
                 occupants[i].MakeSchedule();
             }
-            // Overrides the starting positions. This needs at least 50 occupants. Index 50 is
+            // Overrides the starting positions of up to the first 50 occupants. Index 50 is
             // skipped and keeps its seat position.
-            for (int i = 0; i < 50; i++) occupants[i].SetPosition(i + 20, 5);
+            for (int i = 0; i < 50 && i < occupants.Length; i++) occupants[i].SetPosition(i + 20, 5);
             for (int i = 51; i < occupants.Length; i++) occupants[i].SetPosition(i - 51 + 20, 7);
             // Every occupant is given every tile of type 4 in its Doors list.
             for (var i = 0; i < mapData.GetLength(0); i++)

@@ -14,8 +14,11 @@ namespace WorkingDead.Tests
             return File.ReadLines(path).Select(l => l.Split(',')).ToArray();
         }
 
-        [Fact]
-        public void FullRunWritesRouteLightingAndRates()
+        /// <summary>
+        /// Runs the simulation with these arguments in a new folder that holds map.csv, and
+        /// returns the folder.
+        /// </summary>
+        static string run(params string[] args)
         {
             var dir = Directory.CreateTempSubdirectory().FullName;
             File.Copy(Path.Combine(AppContext.BaseDirectory, "map.csv"), Path.Combine(dir, "map.csv"));
@@ -23,7 +26,7 @@ namespace WorkingDead.Tests
 
             var start = new ProcessStartInfo("dotnet") { WorkingDirectory = dir, RedirectStandardOutput = true };
             start.ArgumentList.Add(typeof(AStarMap).Assembly.Location);
-            foreach (var arg in new[] { "0.3", "2", "1", "4", "0.9" })
+            foreach (var arg in args)
                 start.ArgumentList.Add(arg);
             using (var p = Process.Start(start))
             {
@@ -32,6 +35,13 @@ namespace WorkingDead.Tests
                 Assert.Equal(0, p.ExitCode);
                 Assert.Contains("Thread 9: ", output);
             }
+            return dir;
+        }
+
+        [Fact]
+        public void FullRunWritesRouteLightingAndRates()
+        {
+            var dir = run("0.3", "2", "1", "4", "0.9");
 
             // 600 minutes in steps of 0.4 s, after one header row.
             // 100 occupants are left at an occupancy rate of 0.9, three columns each.
@@ -65,6 +75,15 @@ namespace WorkingDead.Tests
             Assert.Equal(5, lighting[0].Length);
 
             Assert.Equal(2, File.ReadAllLines(Path.Combine(dir, "lightingRate_Sum.txt")).Length);
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void RunWithFewerThanFiftyOccupants()
+        {
+            // int(111 × 0.7) = 77 are removed at an occupancy rate of 0.3, which leaves 34.
+            var dir = run("0.05", "3", "2", "5", "0.3");
+            Assert.All(File.ReadLines(Path.Combine(dir, "route.csv")), l => Assert.Equal(103, l.Split(',').Length));
             Directory.Delete(dir, true);
         }
     }
