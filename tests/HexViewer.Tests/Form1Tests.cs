@@ -125,7 +125,8 @@ namespace HexViewer.Tests
                 Assert.Equal(0, pixel(file, centres[5, 2]).A);
                 Assert.True(hatched(file, centres[0, 2]));
 
-                // Where every rate is the same there is no range, and those tiles are drawn as the largest.
+                // Where every rate is the same there is no range, and those tiles are drawn as the
+                // largest.
                 v.WriteGrid("occupiedRate.csv", (x, y) => x == 2 && y == 2 || x == 4 && y == 3 ? 0.01 : 0);
                 v.Get<Button>("btnOccupied").PerformClick();
                 Assert.InRange(pixel(file, centres[2, 2]).A, 254, 255);
