@@ -124,8 +124,7 @@ namespace HexViewer
                         if (lastLine == line) continue;
                         else lastLine = line;
                         Bitmap canvas = new Bitmap(hxDrawer.Width, hxDrawer.Height);
-                        Graphics g;
-                        g = Graphics.FromImage(canvas);
+                        Graphics g = Graphics.FromImage(canvas);
                         g.DrawImage(hexcode, 0, 0, hxDrawer.Width, hxDrawer.Height);
 
                         var xy = line.Split(',');

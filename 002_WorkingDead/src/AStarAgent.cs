@@ -223,8 +223,7 @@ namespace WorkingDead
                 nowTiles.Remove(nowTile);
                 nowTile.status = tileWithScore.state.closed;
 
-                var neighborTiles = getNeighborTiles(nowTile.tile);
-                foreach(var n in neighborTiles)
+                foreach(var n in getNeighborTiles(nowTile.tile))
                 {
                     // A tile is costed only the first time it is reached. Later, cheaper ways to
                     // reach it are not taken into account.

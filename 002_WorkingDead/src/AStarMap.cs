@@ -37,8 +37,7 @@ namespace WorkingDead
         {
             get
             {
-                var lst = agents.ToArray();
-                return lst;
+                return agents.ToArray();
             }
         }
         public DateTime Now { get; set; }
@@ -381,7 +380,7 @@ namespace WorkingDead
                 // along the side, the rest of that side is skipped. So near the border the ring
                 // comes back shorter, and can be empty.
                 var res = new List<ImmutableTile>();
-                var dum = (ImmutableTile)this;
+                ImmutableTile dum = this;
                 for (int i = 0; i <= length; i++)
                 {
                     if (dum.RightUpTile == null)
@@ -399,7 +398,7 @@ namespace WorkingDead
                         }
                     }
                 }
-                dum = (ImmutableTile)this;
+                dum = this;
                 for (int i = 0; i <= length; i++)
                 {
                     if (dum.RightDownTile == null)
@@ -417,7 +416,7 @@ namespace WorkingDead
                         }
                     }
                 }
-                dum = (ImmutableTile)this;
+                dum = this;
                 for (int i = 0; i <= length; i++)
                 {
                     if (dum.DownTile == null)
@@ -435,7 +434,7 @@ namespace WorkingDead
                         }
                     }
                 }
-                dum = (ImmutableTile)this;
+                dum = this;
                 for (int i = 0; i <= length; i++)
                 {
                     if (dum.LeftDownTile == null)
@@ -453,7 +452,7 @@ namespace WorkingDead
                         }
                     }
                 }
-                dum = (ImmutableTile)this;
+                dum = this;
                 for (int i = 0; i <= length; i++)
                 {
                     if (dum.LeftUpTile == null)
@@ -471,7 +470,7 @@ namespace WorkingDead
                         }
                     }
                 }
-                dum = (ImmutableTile)this;
+                dum = this;
                 for (int i = 0; i <= length; i++)
                 {
                     if (dum.UpTile == null)

@@ -35,7 +35,7 @@ namespace WorkingDead
         {
             myMap = aMap;
             OffsetRate = offsetRate;
-            offB = (1 - offsetRate) / 1;
+            offB = 1 - offsetRate;
             int[] xGrid, yGrid;
             if (grid == Grid.grd32)
             {

@@ -83,8 +83,7 @@ namespace WorkingDead
                 for (int j = 0; j < tiles[i].Length; j++)
                     tiles[i][j].penalty = 0;
 
-            var agents = myMap.Agents;
-            foreach (var a in agents)
+            foreach (var a in myMap.Agents)
             {
                 AStarMap.Direction up, down, rUp, rDown, lUp, lDown;
                 // Offsets are relative to where each agent faces, not to the grid.

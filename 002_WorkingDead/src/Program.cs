@@ -40,7 +40,7 @@ namespace WorkingDead
             {
                 minLigtRate = 0.05;
 
-                fadeTime = (int)(60 * 3);
+                fadeTime = 60 * 3;
                 waitTime = 150;
                 meetNum = 5;
 
