@@ -132,20 +132,20 @@ namespace WorkingDead
             if (0 < routeTiles.Count)
             {
                 // The facing direction is taken from which neighbour the next tile is.
-                var dum = routeTiles[0].tile;
-                if (CurrentTile.UpTile != null && CurrentTile.UpTile.Equals(dum))
+                var nextTile = routeTiles[0].tile;
+                if (CurrentTile.UpTile != null && CurrentTile.UpTile.Equals(nextTile))
                     CurrentDirection = AStarMap.Direction.Up;
-                if (CurrentTile.RightUpTile != null && CurrentTile.RightUpTile.Equals(dum))
+                if (CurrentTile.RightUpTile != null && CurrentTile.RightUpTile.Equals(nextTile))
                     CurrentDirection = AStarMap.Direction.RightUp;
-                if (CurrentTile.RightDownTile != null && CurrentTile.RightDownTile.Equals(dum))
+                if (CurrentTile.RightDownTile != null && CurrentTile.RightDownTile.Equals(nextTile))
                     CurrentDirection = AStarMap.Direction.RightDown;
-                if (CurrentTile.DownTile != null && CurrentTile.DownTile.Equals(dum))
+                if (CurrentTile.DownTile != null && CurrentTile.DownTile.Equals(nextTile))
                     CurrentDirection = AStarMap.Direction.Down;
-                if (CurrentTile.LeftUpTile != null && CurrentTile.LeftUpTile.Equals(dum))
+                if (CurrentTile.LeftUpTile != null && CurrentTile.LeftUpTile.Equals(nextTile))
                     CurrentDirection = AStarMap.Direction.LeftUp;
-                if (CurrentTile.LeftDownTile != null && CurrentTile.LeftDownTile.Equals(dum))
+                if (CurrentTile.LeftDownTile != null && CurrentTile.LeftDownTile.Equals(nextTile))
                     CurrentDirection = AStarMap.Direction.LeftDown;
-                SetPosition(dum.X, dum.Y);
+                SetPosition(nextTile.X, nextTile.Y);
                 routeTiles.Remove(routeTiles[0]);
             }
             return (0 == routeTiles.Count);

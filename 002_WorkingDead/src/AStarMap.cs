@@ -332,7 +332,7 @@ namespace WorkingDead
             /// Y counted in half-tile steps, so that both column parities use one vertical scale:
             /// even column 2*Y, odd column 2*Y + 1. For example, (0,1) gives 2 and (1,1) gives 3.
             /// </summary>
-            int y_dum;
+            int halfRowY;
 
             public int X { get; private set; }
             public int Y { get; private set; }
@@ -345,7 +345,7 @@ namespace WorkingDead
                 X = x;
                 Y = y;
                 evenTile = x % 2 == 0;
-                y_dum = evenTile ? 2 * y : 1 + 2 * y;
+                halfRowY = evenTile ? 2 * y : 1 + 2 * y;
             }
 
             /// <summary>
@@ -356,9 +356,9 @@ namespace WorkingDead
             public int GetDistance(ImmutableTile targetTile)
             {
                 int dx = Math.Abs(X - targetTile.X);
-                // The cast requires targetTile to be a Tile, because y_dum is not part of
+                // The cast requires targetTile to be a Tile, because halfRowY is not part of
                 // ImmutableTile.
-                int dy = Math.Abs(y_dum - ((Tile)targetTile).y_dum);
+                int dy = Math.Abs(halfRowY - ((Tile)targetTile).halfRowY);
                 return (dy <= dx ? dx : (dx + dy) / 2);
             }
 
@@ -380,111 +380,111 @@ namespace WorkingDead
                 // along the side, the rest of that side is skipped. So near the border the ring
                 // comes back shorter, and can be empty.
                 var res = new List<ImmutableTile>();
-                ImmutableTile dum = this;
+                ImmutableTile ringTile = this;
                 for (int i = 0; i <= length; i++)
                 {
-                    if (dum.RightUpTile == null)
+                    if (ringTile.RightUpTile == null)
                         break;
-                    dum = dum.RightUpTile;
+                    ringTile = ringTile.RightUpTile;
                     if (i == length)
                     {
-                        res.Add(dum);
+                        res.Add(ringTile);
                         for (int j = 0; j < length; j++)
                         {
-                            dum = dum.DownTile;
-                            if (dum == null)
+                            ringTile = ringTile.DownTile;
+                            if (ringTile == null)
                                 break;
-                            res.Add(dum);
+                            res.Add(ringTile);
                         }
                     }
                 }
-                dum = this;
+                ringTile = this;
                 for (int i = 0; i <= length; i++)
                 {
-                    if (dum.RightDownTile == null)
+                    if (ringTile.RightDownTile == null)
                         break;
-                    dum = dum.RightDownTile;
+                    ringTile = ringTile.RightDownTile;
                     if (i == length)
                     {
-                        res.Add(dum);
+                        res.Add(ringTile);
                         for (int j = 0; j < length; j++)
                         {
-                            dum = dum.LeftDownTile;
-                            if (dum == null)
+                            ringTile = ringTile.LeftDownTile;
+                            if (ringTile == null)
                                 break;
-                            res.Add(dum);
+                            res.Add(ringTile);
                         }
                     }
                 }
-                dum = this;
+                ringTile = this;
                 for (int i = 0; i <= length; i++)
                 {
-                    if (dum.DownTile == null)
+                    if (ringTile.DownTile == null)
                         break;
-                    dum = dum.DownTile;
+                    ringTile = ringTile.DownTile;
                     if (i == length)
                     {
-                        res.Add(dum);
+                        res.Add(ringTile);
                         for (int j = 0; j < length; j++)
                         {
-                            dum = dum.LeftUpTile;
-                            if (dum == null)
+                            ringTile = ringTile.LeftUpTile;
+                            if (ringTile == null)
                                 break;
-                            res.Add(dum);
+                            res.Add(ringTile);
                         }
                     }
                 }
-                dum = this;
+                ringTile = this;
                 for (int i = 0; i <= length; i++)
                 {
-                    if (dum.LeftDownTile == null)
+                    if (ringTile.LeftDownTile == null)
                         break;
-                    dum = dum.LeftDownTile;
+                    ringTile = ringTile.LeftDownTile;
                     if (i == length)
                     {
-                        res.Add(dum);
+                        res.Add(ringTile);
                         for (int j = 0; j < length; j++)
                         {
-                            dum = dum.UpTile;
-                            if (dum == null)
+                            ringTile = ringTile.UpTile;
+                            if (ringTile == null)
                                 break;
-                            res.Add(dum);
+                            res.Add(ringTile);
                         }
                     }
                 }
-                dum = this;
+                ringTile = this;
                 for (int i = 0; i <= length; i++)
                 {
-                    if (dum.LeftUpTile == null)
+                    if (ringTile.LeftUpTile == null)
                         break;
-                    dum = dum.LeftUpTile;
+                    ringTile = ringTile.LeftUpTile;
                     if (i == length)
                     {
-                        res.Add(dum);
+                        res.Add(ringTile);
                         for (int j = 0; j < length; j++)
                         {
-                            dum = dum.RightUpTile;
-                            if (dum == null)
+                            ringTile = ringTile.RightUpTile;
+                            if (ringTile == null)
                                 break;
-                            res.Add(dum);
+                            res.Add(ringTile);
                         }
                     }
                 }
-                dum = this;
+                ringTile = this;
                 for (int i = 0; i <= length; i++)
                 {
-                    if (dum.UpTile == null)
+                    if (ringTile.UpTile == null)
                         break;
-                    dum = dum.UpTile;
+                    ringTile = ringTile.UpTile;
                     if (i == length)
                     {
-                        res.Add(dum);
+                        res.Add(ringTile);
                         for (int j = 0; j < length; j++)
                         {
-                            dum = dum.RightDownTile;
-                            if (dum == null)
+                            ringTile = ringTile.RightDownTile;
+                            if (ringTile == null)
                                 break;
-                            res.Add(dum);
+                            res.Add(ringTile);
                         }
                     }
                 }

@@ -26,7 +26,7 @@ namespace WorkingDead
         /// Share of power a lamp always draws. Output runs from OffsetRate up to 1.
         /// </summary>
         public double OffsetRate { get; private set; }
-        double offB;
+        double powerScale;
         public double MinimumLightingRate { get; set; } = 0;
         public int FadeoutTime { get; set; } = 180;
         public int WaitingTime { get; set; } = 300;
@@ -35,7 +35,7 @@ namespace WorkingDead
         {
             myMap = aMap;
             OffsetRate = offsetRate;
-            offB = 1 - offsetRate;
+            powerScale = 1 - offsetRate;
             int[] xGrid, yGrid;
             if (grid == Grid.grd32)
             {
@@ -134,7 +134,7 @@ namespace WorkingDead
         /// </summary>
         public double GetPower(int x, int y)
         {
-            return power[y, x] * offB + OffsetRate;
+            return power[y, x] * powerScale + OffsetRate;
         }
 
         /// <summary>

@@ -24,13 +24,13 @@ namespace WorkingDead
             int meetNum;
             int waitTime;
             int fadeTime;
-            double minLigtRate;
+            double minLightingRate;
 
             // Command-line fade and wait times are given in minutes and converted to seconds; the
             // defaults below are already in seconds (180 and 150).
             if(args.Length==5)
             {
-                minLigtRate = double.Parse(args[0]);
+                minLightingRate = double.Parse(args[0]);
                 fadeTime = int.Parse(args[1]) * 60;
                 waitTime = int.Parse(args[2]) * 60;
                 meetNum = int.Parse(args[3]);
@@ -38,7 +38,7 @@ namespace WorkingDead
             }
             else
             {
-                minLigtRate = 0.05;
+                minLightingRate = 0.05;
 
                 fadeTime = 60 * 3;
                 waitTime = 150;
@@ -87,9 +87,9 @@ namespace WorkingDead
                 // Only run 0 writes route.csv and lighting.csv, so the runs never open the same
                 // file.
                 if (i == 0)
-                    runAStar(i, rndSeeds[i], mapData, occRate, meetNum, waitTime, fadeTime, minLigtRate, true, out ocNum[i], out ltRate[i], out ltRateSum[i]);
+                    runAStar(i, rndSeeds[i], mapData, occRate, meetNum, waitTime, fadeTime, minLightingRate, true, out ocNum[i], out ltRate[i], out ltRateSum[i]);
                 else
-                    runAStar(i, rndSeeds[i], mapData, occRate, meetNum, waitTime, fadeTime, minLigtRate, false, out ocNum[i], out ltRate[i], out ltRateSum[i]);
+                    runAStar(i, rndSeeds[i], mapData, occRate, meetNum, waitTime, fadeTime, minLightingRate, false, out ocNum[i], out ltRate[i], out ltRateSum[i]);
             });
 
             //結果の集積
